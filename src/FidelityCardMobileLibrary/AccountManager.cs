@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using FidelityCardMobileLibrary.Models;
+using FidelityCardMobileLibrary.UI;
+
+namespace FidelityCardMobileLibrary
+{
+    public partial class AccountManager {
+        public CustomerUserInterface UI;
+	
+		public List<CustomerAccountData> Accounts;
+		public int CurrentAccountInd;
+		public bool AutoLogin;
+
+        public AccountManager()
+        {
+            Accounts = new List<CustomerAccountData>();
+            CurrentAccountInd = 0;
+            AutoLogin = false;
+        }
+
+        public void Load()
+        {
+            Accounts.Clear();
+            int size = LoadCommonaData();
+            for (int n=0; n < size; n++) {
+                CustomerAccountData customerData = LoadAccount(n);
+                if (customerData.LoginResult != null) Accounts.Add(customerData);
+            }
+        }
+
+		public void Save() {
+			SaveCommonData();
+			for (int n=0; n < Accounts.Count; n++) {
+				SaveAccount(n);
+			}
+		}
+
+        public void SetCurrentAccount(int ind)
+        {
+            CurrentAccountInd = ind;
+        }
+
+        public CustomerAccountData GetCurrentAccount()
+        {
+            if (CurrentAccountInd < Accounts.Count)
+                return Accounts[CurrentAccountInd];
+            return null;
+        }
+
+        public int FindAccount(CustomerAccountData data)
+        {
+            for (int n = 0; n < Accounts.Count; n++)
+            {
+                if (Accounts[n].Username == data.Username &&
+                    Accounts[n].BussinessAdministratorID == data.BussinessAdministratorID)
+                    return n;
+            }
+            return -1;
+        }
+
+        public void DeleteCustomerAccount(int ind)
+        {
+            if (ind < Accounts.Count)
+            {
+                Accounts.RemoveAt(ind);
+                if (CurrentAccountInd > Accounts.Count - 1) CurrentAccountInd = 0;
+                Save();
+            }
+        }
+
+        public void AddNewAccont(CustomerAccount account, CustomerLoginResult loginResult)
+        {
+            AddNewAccont(new CustomerAccountData(account, loginResult));
+        }
+
+        public void AddNewAccont(CustomerAccountData data)
+        {
+            int ind = FindAccount(data);
+            if (ind == -1)
+            {
+                Accounts.Add(data);
+				CurrentAccountInd = Accounts.Count-1;
+            }
+            else Accounts[ind] = data;
+
+            Save();
+        }
+
+        public void StoreLoginResult(CustomerLoginResult result)
+        {
+            GetCurrentAccount().LoginResult = result;
+            SaveAccount(CurrentAccountInd);
+        }
+
+        public bool CanAutoLogin ()
+        {
+            var account = GetCurrentAccount();
+            return (account != null && account.LoginResult != null && AutoLogin);
+        }
+	}
+}
