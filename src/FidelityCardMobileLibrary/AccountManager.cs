@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 using FidelityCardMobileLibrary.Models;
 using FidelityCardMobileLibrary.UI;
 
@@ -91,6 +93,43 @@ namespace FidelityCardMobileLibrary
         {
             GetCurrentAccount().LoginResult = result;
             SaveAccount(CurrentAccountInd);
+        }
+
+        /// <summary>
+        /// The accounts are kept as files in the application's own data folder.
+        /// </summary>
+        private string DataFilename(string name)
+        {
+            return Path.Combine(Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)).FullName, name);
+        }
+
+        private int LoadCommonaData()
+        {
+            if (!File.Exists(DataFilename("accounts.json"))) return 0;
+            var data = JsonConvert.DeserializeAnonymousType(File.ReadAllText(DataFilename("accounts.json")), new { CurrentAccountInd = 0, AutoLogin = false, Count = 0 });
+            CurrentAccountInd = data.CurrentAccountInd;
+            AutoLogin = data.AutoLogin;
+            return data.Count;
+        }
+
+        private void SaveCommonData()
+        {
+            File.WriteAllText(DataFilename("accounts.json"), JsonConvert.SerializeObject(new { CurrentAccountInd, AutoLogin, Accounts.Count }));
+        }
+
+        private CustomerAccountData LoadAccount(int n)
+        {
+            if (!File.Exists(DataFilename("account" + n + ".json"))) return new CustomerAccountData();
+            var data = JsonConvert.DeserializeObject<CustomerAccountData>(File.ReadAllText(DataFilename("account" + n + ".json")));
+            data.Password = Crypto.EncDec.Decrypt(data.Password, "ENCRYPTION_KEY_PLACEHOLDER");
+            return data;
+        }
+
+        private void SaveAccount(int n)
+        {
+            var data = new CustomerAccountData(Accounts[n], Accounts[n].LoginResult);
+            data.Password = Crypto.EncDec.Encrypt(data.Password, "ENCRYPTION_KEY_PLACEHOLDER");
+            File.WriteAllText(DataFilename("account" + n + ".json"), JsonConvert.SerializeObject(data));
         }
 
         public bool CanAutoLogin ()

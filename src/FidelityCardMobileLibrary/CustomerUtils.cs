@@ -1,10 +1,35 @@
 using System;
 using System.Net;
+using FidelityCardMobileLibrary.Models;
+using FidelityCardMobileLibrary.UI;
 
 namespace FidelityCardMobileLibrary
 {
 	public partial class CustomerUtils
 	{
+		public CustomerUserInterface UI;
+
+		/// <summary>
+		/// The application's own data folder, where card and product images are kept.
+		/// </summary>
+		public string BaseImagesFilename ()
+		{
+			return System.IO.Directory.CreateDirectory (Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData)).FullName;
+		}
+
+		public virtual bool IsNetworkAvailable ()
+		{
+			return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable ();
+		}
+
+		/// <summary>
+		/// Downloads the card of the customer's business, then starts the customer screen.
+		/// </summary>
+		public void LoadCardAndStartCustomerActivity (CustomerLoginResult result)
+		{
+			DoDownloadCard ((s, e) => UI.StartCustomerActivity (result), result.Customer.BussinesAdministratorID);
+		}
+
 		public static string PointsToString (decimal points) {
 			return points.ToString ("0.##");
 		}
@@ -23,12 +48,12 @@ namespace FidelityCardMobileLibrary
 		{
 			WebClient wb = new WebClient ();
 			wb.DownloadFileCompleted += donwloadCompleted;
-			wb.DownloadFileAsync (new Uri (string.Format ("http://fcapp.example/Home/GetCardImage/{0}", BAID)), CardImageFilename (BAID));
+			wb.DownloadFileAsync (new Uri (string.Format ((Environment.GetEnvironmentVariable ("FC_APP_URL") ?? "http://fcapp.example") + "/Home/GetCardImage/{0}", BAID)), CardImageFilename (BAID));
 		}
 
 		public void DoDownloadImageID (int ImageID, bool thumbnail)
 		{
-			var address = string.Format ("http://fcapp.example/Home/GetImage{0}/{1}", thumbnail ? "ThumbNail" : "", ImageID);
+			var address = string.Format ((Environment.GetEnvironmentVariable ("FC_APP_URL") ?? "http://fcapp.example") + "/Home/GetImage{0}/{1}", thumbnail ? "ThumbNail" : "", ImageID);
 
 			WebClient wb = new WebClient ();
 			wb.DownloadFile (new Uri (address), ImageIDFilename (ImageID));
@@ -42,7 +67,7 @@ namespace FidelityCardMobileLibrary
                 WebClient web = new WebClient();
                 System.Threading.Tasks.Task.Run(async () =>
                 {
-                    jsonData = await web.DownloadStringTaskAsync("http://192.168.182.1:3660/json/status");
+                    jsonData = await web.DownloadStringTaskAsync((Environment.GetEnvironmentVariable("FC_COOVA_URL") ?? "http://192.168.182.1:3660") + "/json/status");
                 }).Wait();
                 var jsonInfo = Newtonsoft.Json.Linq.JObject.Parse(jsonData);
                 return (String)jsonInfo["redir"]["macAddress"];

@@ -1,3 +1,4 @@
+using System;
 using FidelityCardMobileLibrary.Models;
 
 namespace FidelityCardMobileLibrary
@@ -15,6 +16,25 @@ namespace FidelityCardMobileLibrary
 			customer.EMailSendType = customer.SMSSendType;
 			customer.AllowProfiling = true;
 			return customer;
+		}
+
+		public virtual bool IsNetworkAvailable () {
+			throw new NotImplementedException ();
+		}
+
+		/// <summary>
+		/// Returns "" when the login data is stored, else the error text.
+		/// </summary>
+		public virtual string StoreLoginData (string username, string password, bool savePassword, LoginResult loginResult) {
+			throw new NotImplementedException ();
+		}
+
+		public virtual string LoadLoginData (ref string username, ref string password, ref bool savePassword) {
+			throw new NotImplementedException ();
+		}
+
+		public virtual void GetAccountInfos (ref int BussinesAdministratorID, ref int ResellerID, ref int Flags) {
+			throw new NotImplementedException ();
 		}
 	}
 }

@@ -15,7 +15,7 @@ namespace FidelityCardMobileLibrary.API
     /// </summary>
     public class APICalls
     {
-        string endPoint = "https://fcapi.example/v1";
+        string endPoint = Environment.GetEnvironmentVariable("FC_API_URL") ?? "https://fcapi.example/v1";
 
         /// <summary>
         /// An empty CurrentToken means not logged in. Each login method clears it first and sets it

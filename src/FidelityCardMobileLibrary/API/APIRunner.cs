@@ -1,5 +1,6 @@
 using System;
 
+using FidelityCardMobileLibrary.Models;
 using FidelityCardMobileLibrary.UI;
 
 namespace FidelityCardMobileLibrary.API

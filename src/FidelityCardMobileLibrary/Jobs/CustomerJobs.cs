@@ -172,9 +172,9 @@ namespace FidelityCardMobileLibrary.Jobs
         /// </summary>
         public void DoActionOnCardAppears()
         {
-            bool showwebpagenow = globalData.CustomerLoginResult.CustomersGroup.ShowWebPage == (int)VMShowWebPage.EveryTime ||
-                (globalData.CustomerLoginResult.CustomersGroup.ShowWebPage == (int)VMShowWebPage.OnlyOnce &&
-                ((globalData.CustomerLoginResult.Customer.Flags & (int)VMCustomerFlags.AlreadyShowedWebPage)==0));
+            bool showwebpagenow = globalData.CustomerLoginResult.CustomersGroup.ShowWebPage == (int)ShowWebPageMode.Always ||
+                (globalData.CustomerLoginResult.CustomersGroup.ShowWebPage == (int)ShowWebPageMode.OnFirstLogin &&
+                ((globalData.CustomerLoginResult.Customer.Flags & (int)CustomerFlags.AlreadyShowedWebPage)==0));
 
             showwebpagenow = showwebpagenow && utils.IsNetworkAvailable();
 
@@ -210,7 +210,7 @@ namespace FidelityCardMobileLibrary.Jobs
             }
             // The flag is set and saved even when the page was not shown, for example when
             // offline. After this, an OnlyOnce group will not show the page.
-            globalData.CustomerLoginResult.Customer.Flags |= (int)VMCustomerFlags.AlreadyShowedWebPage;
+            globalData.CustomerLoginResult.Customer.Flags |= (int)CustomerFlags.AlreadyShowedWebPage;
             accountManager.Save();
         }
 
@@ -367,9 +367,9 @@ namespace FidelityCardMobileLibrary.Jobs
                     apiRunner.CancelProgress();
                 }
 
-                if (result.HttpStatusCode == VMHttpStatusCode.Unauthorized)
+                if (result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
-                    ui.UnauthorizedApiCall<APIElemsResult>(result, null);
+                    ui.UnauthorizedApiCall<APIElemsResult>(result);
                     return;
                 }
 
@@ -411,9 +411,9 @@ namespace FidelityCardMobileLibrary.Jobs
                     apiRunner.CancelProgress();
                 }
 
-                if (result.HttpStatusCode == VMHttpStatusCode.Unauthorized)
+                if (result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
-                    ui.UnauthorizedApiCall<APIElemsResult>(result, null);
+                    ui.UnauthorizedApiCall<APIElemsResult>(result);
                     return;
                 }
 
@@ -448,9 +448,9 @@ namespace FidelityCardMobileLibrary.Jobs
                 CustomerChangePasswordResult result = apiCalls.CustomerChangePassword(globalData.CustomerLoginResult.Customer.CustomerID, m);
                 apiRunner.CancelProgress();
 
-                if (result.HttpStatusCode == VMHttpStatusCode.Unauthorized)
+                if (result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
-                    ui.UnauthorizedApiCall<CustomerChangePasswordResult>(result, null);
+                    ui.UnauthorizedApiCall<CustomerChangePasswordResult>(result);
                     return;
                 }
 

@@ -358,7 +358,7 @@ namespace FidelityCardMobileLibrary.Jobs {
         /// indicator.
         /// </summary>
         public void DoGetCustomerRewards(bool silent) {
-            DoGetCustomersElems(silent, globalData.CurrentCustomer.CustomerID, apiCalls.GetCustomerRewards, result => {
+            DoGetCustomersElems<int, APIElemsResult>(silent, globalData.CurrentCustomer.CustomerID, apiCalls.GetCustomerRewards, result => {
                 globalData.CurrentCustomerRewards = result.ToList<Reward>();
                 (ui as UserInterface).UpdateRewards();
             });
@@ -367,14 +367,14 @@ namespace FidelityCardMobileLibrary.Jobs {
         }
 
         public void DoGetCustomerSubscriptions(bool silent) {
-            DoGetCustomersElems(silent, globalData.CurrentCustomer.CustomerID, apiCalls.GetCustomerSubscriptions, result => {
+            DoGetCustomersElems<int, APIElemsResult>(silent, globalData.CurrentCustomer.CustomerID, apiCalls.GetCustomerSubscriptions, result => {
                 globalData.CurrentCustomerSubscriptions = result.ToList<CustomerSubscription>();
                 (ui as UserInterface).UpdateSubscriptions();
             });
         }
 
         public void DoGetCustomerRepeatPurchases(bool silent) {
-            DoGetCustomersElems(silent, globalData.CurrentCustomer.CustomerID, apiCalls.GetCustomerRepeatPurchases, result => {
+            DoGetCustomersElems<int, APIElemsResult>(silent, globalData.CurrentCustomer.CustomerID, apiCalls.GetCustomerRepeatPurchases, result => {
                 globalData.CurrentCustomerRepeatPurchases = result.ToList<CustomerRepeatPurchas>();
                 (ui as UserInterface).UpdateRepeatPurchases();
             });

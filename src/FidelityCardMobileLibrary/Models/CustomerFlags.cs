@@ -11,5 +11,6 @@ namespace FidelityCardMobileLibrary.Models
 		UsedMobileApp = 1,
 		DontAskForFBLike = 2,
 		LikedFBPage = 4,
+		AlreadyShowedWebPage = 8,
 	}
 }

@@ -1,5 +1,3 @@
-using Android;
-
 namespace FidelityCardMobileLibrary.UI
 {
     /// <summary>
