@@ -16,7 +16,6 @@ using Android.Views.Animations;
 using Android.Widget;
 using FidelityCardMobile.PlatformSpecific;
 using FidelityCardMobileLibrary.Models;
-using FidelityCardMobileLibrary.PlatformSpecific;
 using ZXing;
 using ZXing.Mobile;
 using ZXing.Net.Mobile.Android;

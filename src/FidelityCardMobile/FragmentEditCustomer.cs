@@ -9,7 +9,6 @@ using ZXing.Mobile;
 using Android.Support.V4.App;
 
 
-using FidelityCardMobile.Models;
 using FidelityCardMobile.PlatformSpecific;
 using FidelityCardMobileLibrary.Models;
 using FidelityCardMobileLibrary;

@@ -2,7 +2,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Views;
-using FCShopMobileLibrary;
 using Android.Widget;
 using FidelityCardMobile.PlatformSpecific;
 using Android.Hardware.Fingerprints;

@@ -194,6 +194,7 @@ namespace FidelityCardMobile
 			public const int PayWithPoints = 2130903065;
 			public const int PointsTab = 2130903066;
 			public const int PointsToCredit = 2130903067;
+			public const int SearchActionView = 2130903073;
 			public const int SubscriptionsTab = 2130903068;
 			public const int TabActionBarItem = 2130903069;
 			public const int TabFragment_CustomerCard = 2130903070;
