@@ -224,8 +224,7 @@ namespace FidelityCardMobileLibrary.API
                     else
                     {
                         result.Elems = null;
-                        result.HttpStatusCode = System.Net.HttpStatusCode.InternalServerError;
-                        result.ErrorMsg = e.Error.Message;
+                        HandleWebException((WebException)e.Error, result);
 
                         completedCallBack(result);
                     }

@@ -147,8 +147,8 @@ namespace FidelityCardMobileLibrary.API
         }
 
         public bool LoginPerformed {
-            // Throws if called before CustomerLoginResult is set, for example right after Init.
-            get { return CustomerLoginResult.Token != "";  } 
+            // False before CustomerLoginResult is set, for example right after Init.
+            get { return CustomerLoginResult != null && CustomerLoginResult.Token != "";  } 
         }
 
 
