@@ -324,6 +324,7 @@ namespace FidelityCardMobile
                           scanner.ToggleTorch();
                       };
                 scanner.CustomOverlay = zxingOverlay;
+                scanner.UseCustomOverlay = true;
 
 
                 ZXing.Result result = await scanner.Scan();

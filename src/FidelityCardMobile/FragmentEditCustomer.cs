@@ -165,6 +165,7 @@ namespace FidelityCardMobile
 					scanner.ToggleTorch();
 				};
 				scanner.CustomOverlay = zxingOverlay;
+				scanner.UseCustomOverlay = true;
 				// Scan returns null when the user leaves the scanner without reading a code, and
 				// the card code is then left unchanged.
 				var result = await scanner.Scan();

@@ -30,7 +30,7 @@ namespace FidelityCardMobile {
 			RepeatPurchasesListView.Adapter = new CustomerRepeatPurchasesAdapter(this, FCApp.FCData.CurrentCustomerRepeatPurchases);
 
 			view.FindViewById<Button>(Resource.Id.btnAddSubscription).Click += (c, e) => {
-				FCApp.Jobs.DoAddCustomerRepeatPurchases(fromCardSwiper: false);
+				FCApp.Jobs.DoAddCustomerRepeatPurchases(false);
 			};
 
 			// Fills the counter and list right away, as the views are assigned above.
