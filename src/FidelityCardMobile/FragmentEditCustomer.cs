@@ -349,9 +349,9 @@ namespace FidelityCardMobile
 			// points, value and discount credit
 			try
 			{
-				// Parsing uses the current culture. Any parse failure, including empty text,
-				// focuses the field and stops the save.
-				FCApp.FCData.CurrentEditingCustomer.Points = decimal.Parse(etPoints.Text);
+				// Parsing uses the current culture, with a typed dot read as a comma as for credit.
+				// Any parse failure, including empty text, focuses the field and stops the save.
+				FCApp.FCData.CurrentEditingCustomer.Points = decimal.Parse(etPoints.Text.Replace(".", ","));
 			}
 			catch
 			{
@@ -362,8 +362,7 @@ namespace FidelityCardMobile
 			try
 			{
 				// A typed dot is turned into a comma before parsing, the reverse of the display
-				// format, so "12.50" is parsed as 12,50. The Points field gets no such
-				// replacement.
+				// format, so "12.50" is parsed as 12,50.
 				FCApp.FCData.CurrentEditingCustomer.Credit = Decimal.Parse(etCredit.Text.Replace(".", ","));
 			}
 			catch

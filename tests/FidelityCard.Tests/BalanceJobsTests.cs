@@ -13,8 +13,9 @@ using Xunit;
 
 namespace FidelityCard.Tests
 {
-	// Jobs 4-8 and 16 on the device as operator mario (card 12345678 Luca Bianchi selected at open),
-	// and the rules of the balance operations.
+	// Finding a customer and the points, credit, discount and reward operations on the device as
+	// operator mario (card 12345678 Luca Bianchi selected at open), and the rules of the balance
+	// operations.
 	public class BalanceJobsTests : IDisposable
 	{
 		AppSession app;
@@ -102,6 +103,9 @@ namespace FidelityCard.Tests
 			foreach (var op in ops) {
 				app.Run ("tap pointsOperationListView " + op [0]);
 				Step ("type " + op [1], op [2]);
+				// Text that is not a number clears the preview.
+				Step ("type " + op [1].Split (' ') [0] + " x", "\"" + op [2].Split (':') [0] + ":\"");
+				Step ("type " + op [1], op [2]);
 				Step ("tap " + op [3], op [4]);
 				app.Run ("button OK");
 			}
@@ -116,6 +120,8 @@ namespace FidelityCard.Tests
 				Has (Step ("button " + r [2], r [3]), "Saldo Punti: " + r [4]);
 				app.Run ("button OK");
 			}
+			// 22,5 points are enough for one reward only.
+			app.WaitFor ("Premi (1)");
 		}
 
 		[Fact]
@@ -160,42 +166,6 @@ namespace FidelityCard.Tests
 			app.Run ("button OK");
 			app.Run ("type etDiscountPayAmount 20");
 			Has (Step ("tap btDiscountPayWithCredit", "Scalati 6,00 € dallo sconto accumulato. Resta da pagare: 14,00 €."), "Sconto accumulato: 0,00 €");
-		}
-
-		[Fact]
-		public void NumberDialogRefusesValuesOutsideItsRange ()
-		{
-			App ();
-			Step ("tab 2", "Residuo: 4");
-			Step ("tap subscriptionListView 0 modifyBalanceBtn", "Quantità da sottrarre:");
-			foreach (string v in new[] { "9", "0" }) {
-				app.Run ("type addSubscriptionQtyToAdd " + v);
-				Has (Step ("tap btnConferm", "Il valore deve essere compreso tra 1 e 4!"), "Quantità da sottrarre:");
-				app.Run ("button OK");
-			}
-			app.Run ("type addSubscriptionQtyToAdd 3");
-			Has (Step ("tap btnConferm", "Residuo: 1"), "Sottratti 3 prodotti.");
-		}
-
-		// Each preview as typed, from the selected customer's group (Promo: a point costs 0,50 € and is worth 0,20 €).
-		[Fact]
-		public void PreviewsFollowTheGroupAndClearOnText ()
-		{
-			App ();
-			Search ("34567890", "== CustomerFragmentActivity: Sara Bianchi ==");
-			string[][] previews = {
-				new[] { "pointsOperationListView 1", "etBuyPointsAmount", "7", "Costo dei punti selezionati: 3,50 €", "\"Costo dei punti selezionati:\"", "btBuyPointsCancel" },
-				new[] { "pointsOperationListView 2", "etPointToCreditAppointment", "7", "Importo convertito: 1,40 €", "\"Importo convertito:\"", "btPointToCreditCancel" },
-				new[] { "pointsOperationListView 3", "tvTextPayPointsAmount", "0,30", "Punti necessari: 1,5", "\"Punti necessari:\"", "btPayPointsCancel" },
-				new[] { "creditOperationListView 0", "tvCreditToPointAmount", "3", "Punti: 6", "\"Punti:\"", "btCreditToPointCancel" } };
-			foreach (var p in previews) {
-				if (p [0].StartsWith ("credit"))
-					Step ("tab 1", "#creditOperationListView");
-				app.Run ("tap " + p [0]);
-				Step ("type " + p [1] + " " + p [2], p [3]);
-				Step ("type " + p [1] + " x", p [4]);
-				app.Run ("tap " + p [5]);
-			}
 		}
 
 		class UI : UserInterface

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace FidelityCard.Tests
 {
-	// Jobs 9-11 on the device as operator mario, with card 12345678 Luca Bianchi selected:
-	// subscriptions, repeat purchases and the customer sheet.
+	// Subscriptions, repeat purchases and the customer sheet on the device as operator mario, with
+	// card 12345678 Luca Bianchi selected.
 	public class CustomerSheetJobsTests
 	{
 		static AppSession Start ()
@@ -60,23 +60,24 @@ namespace FidelityCard.Tests
 		public void RepeatPurchasesTabJob ()
 		{
 			using var s = Start ();
-			Do (s, "Acquisti ripetuti attivi: 2", "tab 3");
+			// Paolo Bianchi: 40 points, one reward within reach, no repeat purchases.
+			Do (s, "== CustomerFragmentActivity: Paolo Bianchi", "menu action_search", "type searchSrc_text 23456789", "enter searchSrc_text");
+			Do (s, "Acquisti ripetuti attivi: 0", "tab 3");
 			Do (s, "Seleziona un acquisto rip.", "tap btnAddSubscription");
-			Do (s, "Acquisti ripetuti attivi: 3", "tap listviewItem 1", "button OK");
+			Do (s, "Acquisti ripetuti attivi: 1", "tap listviewItem 0", "button OK");
 
-			Number (s, "listViewSubscriptions 1 modifyBalanceBtn", "4", "Acquistati: 7 su 10.");
+			Number (s, "listViewSubscriptions 0 modifyBalanceBtn", "4", "Acquistati: 4 su 5.");
 			s.Run ("button OK");
-			string screen = Number (s, "listViewSubscriptions 1 editAcquistatiBtn", "10", "Acquisti aggiornati: 10 su 10.");
-			Assert.Equal (2, Regex.Matches (screen, "\"Ritiro premio\"").Count);
+			string screen = Number (s, "listViewSubscriptions 0 editAcquistatiBtn", "5", "Acquisti aggiornati: 5 su 5.");
+			Assert.Single (Regex.Matches (screen, "\"Ritiro premio\""));
 			s.Run ("button OK");
 
 			Do (s, "Regalo assegnato: caricati 10 punti.", "tap listViewSubscriptions 0 renewBtn");
 			s.Run ("button OK");
-			screen = Do (s, "Acquisto ripetuto eliminato.", "tap listViewSubscriptions 2 removeBtn");
-			Assert.Contains ("Acquisti ripetuti attivi: 2", screen);
-			Assert.Single (Regex.Matches (screen, "\"Ritiro premio\""));
-			s.Run ("button OK");
-			Do (s, "Saldo Punti: 160", "tab 0");
+			// The gift's points reach a second reward.
+			Assert.Contains ("Saldo Punti: 50", Do (s, "Premi (2)", "tab 0"));
+			screen = Do (s, "Acquisto ripetuto eliminato.", "tab 3", "tap listViewSubscriptions 0 removeBtn");
+			Assert.Contains ("Acquisti ripetuti attivi: 0", screen);
 		}
 
 		[Fact]
@@ -85,14 +86,14 @@ namespace FidelityCard.Tests
 			using var s = Start ();
 			Do (s, "#btUpdate", "menu action_edit_customer");
 			s.Run ("type etFirstName Luigi");
-			s.Run ("type etPoints 200");
+			s.Run ("type etPoints 200.5");
 			s.Run ("pick spGroup 1");
 			s.Run ("pick spDocument 2");
 			Do (s, "\"17/05/1990\"", "tap btBornDate", "date 1990-05-17", "button Conferma");
 			Do (s, "\"03/02/2020\"", "tap btDocumentIssuedOnDate", "date 2020-02-03", "button Conferma");
 			Do (s, "#etCardCode \"CARD0099\"", "tap btScanCode", "scan CARD0099");
 			string screen = Do (s, "== CustomerFragmentActivity: Luigi Bianchi", "tap btUpdate");
-			Assert.Contains ("Saldo Punti: 200", screen);
+			Assert.Contains ("Saldo Punti: 200,5", screen);
 			Assert.DoesNotContain ("#btUpdate", screen);
 
 			screen = Do (s, "#btUpdate", "menu action_edit_customer");
@@ -110,7 +111,7 @@ namespace FidelityCard.Tests
 			s.Run ("button OK");
 			Do (s, "Presentato da: Luigi Bianchi", "menu action_edit_customer");
 			s.Run ("back");
-			Do (s, "Saldo Punti: 220", "menu action_search", "type searchSrc_text CARD0099", "enter searchSrc_text");
+			Do (s, "Saldo Punti: 220,5", "menu action_search", "type searchSrc_text CARD0099", "enter searchSrc_text");
 		}
 
 		[Fact]
@@ -140,6 +141,17 @@ namespace FidelityCard.Tests
 				s.Run ("type " + id + " " + good);
 			}
 			Assert.DoesNotContain ("#btUpdate", s.Run ("tap btUpdate"));
+
+			// A refused save leaves the customer as saved.
+			s.Run ("menu action_edit_customer");
+			s.Run ("pick spGroup 1");
+			s.Run ("type etCardCode AB1");
+			Do (s, "Il codice della card", "tap btUpdate");
+			s.Run ("button OK");
+			s.Run ("back");
+			string screen = Do (s, "#btUpdate", "menu action_edit_customer");
+			Assert.Contains ("#spGroup [0]", screen);
+			Assert.Contains ("#etCardCode \"12345678\"", screen);
 		}
 
 		[Fact]

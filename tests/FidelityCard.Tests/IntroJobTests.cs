@@ -9,7 +9,7 @@ using Xunit;
 
 namespace FidelityCard.Tests
 {
-	// Job 1 on the device: the intro pages from the assets with the page indicator, then the login screen.
+	// The start on the device: the intro pages from the assets with the page indicator, then the login screen.
 	public class IntroJobTests
 	{
 		static string Heading(int page) =>

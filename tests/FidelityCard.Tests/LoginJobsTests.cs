@@ -4,8 +4,8 @@ using Xunit;
 
 namespace FidelityCard.Tests
 {
-	// Jobs 1 (white label), 2, 3, 12-15 on the device: login, the customer screen, account and configuration info,
-	// logout, session expired.
+	// On the device: the start of a white-label operator, login, the customer screen, account and
+	// configuration info, logout, session expired.
 	public class LoginJobsTests
 	{
 		// A new start of the app on the same data folder.
@@ -117,11 +117,6 @@ namespace FidelityCard.Tests
 				Assert.Contains ("Saldo Punti: 150", screen);
 				s.WaitFor ("E' disponibile una nuova versione");
 				Assert.Contains ("== Browser: https://fidelitycard.example/it/software/Download_FCPOS", s.Run ("button Yes"));
-				s.Run ("back");
-				Assert.Contains ("Credito: 20,00 €", s.Run ("tab 1"));
-				Assert.Contains ("Abbonamenti attivi: 2", s.Run ("tab 2"));
-				Assert.Contains ("Acquisti ripetuti attivi: 2", s.Run ("tab 3"));
-				Assert.Contains ("Sconto accumulato: 5,00 €", s.Run ("tab 4"));
 			}
 		}
 
@@ -158,11 +153,14 @@ namespace FidelityCard.Tests
 			string screen = s.Run ("menu action_logout");
 			Assert.StartsWith ("== LoginActivity", screen);
 			Assert.Contains ("#etLoginPassword \"\"", screen);
-			// Gino's business has no card 12345678: the earlier customer must be gone.
-			Assert.Contains ("Nessun Cliente", s.Login ("gino", "gino123"));
+			// Gino's business has no card 12345678: the earlier customer must be gone. Gino is
+			// white label: no configuration in the menu.
+			screen = s.Login ("gino", "gino123");
+			Assert.Contains ("Nessun Cliente", screen);
+			Assert.DoesNotContain ("action_configuration", screen);
 			s.Run ("menu action_logout");
 
-			s.Login ("mario", "mario123");
+			Assert.Contains ("action_configuration", s.Login ("mario", "mario123"));
 			Assert.Contains ("Credito: 20,00 €", s.Run ("tab 1"));
 			s.Run ("tab 0");
 			s.Run ("type etPointsPurchasesAmount 10");

@@ -15,7 +15,7 @@ namespace FidelityCardMobileLibrary.API
         private Utils utils;
 
         /// <summary>
-        /// Filled from stored account info by Init; zero until then.
+        /// Filled from stored account info by Init and from the result of a login; zero until then.
         /// </summary>
         public int BussinesAdministratorID = 0;
         public int ResellerID = 0;

@@ -247,8 +247,8 @@ namespace FidelityCardMobileLibrary.Jobs {
 
         /// <summary>
         /// retire chooses between redeeming and booking the reward. onlyPoints is passed to the
-        /// server as it is. On success the returned customer replaces the current one, but the
-        /// rewards list is not reloaded here.
+        /// server as it is. On success the returned customer replaces the current one and the
+        /// rewards list is reloaded silently.
         /// </summary>
         public void DoRetire_Book_Reward(int rewardID, bool retire, bool onlyPoints)
         {
@@ -263,6 +263,7 @@ namespace FidelityCardMobileLibrary.Jobs {
                 if (result.ErrorMsg == "") {
                     globalData.CurrentCustomer = result.Customer;
                     (ui as UserInterface).UpdateCustomer();
+                    DoGetCustomerRewards(true);
                     ui.ShowMessage(result.SuccessMsg, null);
                 }
                 else {
@@ -538,6 +539,7 @@ namespace FidelityCardMobileLibrary.Jobs {
                     if (elemIndex >= 0)
                         globalData.CurrentCustomerRepeatPurchases[elemIndex] = result.CustomerRepeatPurchas;
                     (ui as UserInterface).UpdateCustomer();
+                    DoGetCustomerRewards(true);
                     ui.ShowMessage(result.SuccessMsg, null);
                 }
                 else {
@@ -682,6 +684,9 @@ namespace FidelityCardMobileLibrary.Jobs {
                     // Login data is stored before the customer screen starts. savePassword decides
                     // whether the password is kept.
                     utils.StoreLoginData(username, password, savePassword, result);
+                    globalData.BussinesAdministratorID = result.BussinesAdministratorID;
+                    globalData.ResellerID = result.ResellerID;
+                    globalData.Flags = result.Flags;
                     (ui as UserInterface).StartCustomerActivity(result);
                     globalData.CurrentFCPOSVersionCode = result.CurrentFCPOSVersionCode;
                 }
@@ -710,11 +715,11 @@ namespace FidelityCardMobileLibrary.Jobs {
         }
 
         /// <summary>
-        /// CurrentEditingCustomer is the same object as CurrentCustomer, so the sheet edits it
-        /// directly. The copy below is the snapshot that ReloadCustomer compares against.
+        /// The sheet edits a copy of CurrentCustomer, which replaces it only when saved. The
+        /// second copy below is the snapshot that ReloadCustomer compares against.
         /// </summary>
         public void DoEditCurrentCustomer() {
-            globalData.CurrentEditingCustomer = globalData.CurrentCustomer;
+            globalData.CurrentEditingCustomer = new Customer(globalData.CurrentCustomer);
             // This must be a copy. A plain reference would change together with the edits, and
             // ReloadCustomer would then see no difference.
             globalData.CurrentPre_EditingCustomer = new Customer(globalData.CurrentEditingCustomer);
