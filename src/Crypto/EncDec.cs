@@ -92,7 +92,7 @@ namespace Crypto {
             FileStream fsIn = new FileStream(fileIn,
                         FileMode.Open, FileAccess.Read);
             FileStream fsOut = new FileStream(fileOut,
-                        FileMode.OpenOrCreate, FileAccess.Write);
+                        FileMode.Create, FileAccess.Write);
 
             // Then we are going to derive a Key and an IV from  
             // the Password and create an algorithm 
@@ -212,7 +212,7 @@ namespace Crypto {
             FileStream fsIn = new FileStream(fileIn,
                         FileMode.Open, FileAccess.Read);
             FileStream fsOut = new FileStream(fileOut,
-                        FileMode.OpenOrCreate, FileAccess.Write);
+                        FileMode.Create, FileAccess.Write);
 
             // Then we are going to derive a Key and an IV from  
             // the Password and create an algorithm 

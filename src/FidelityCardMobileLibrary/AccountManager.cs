@@ -66,6 +66,7 @@ namespace FidelityCardMobileLibrary
             if (ind < Accounts.Count)
             {
                 Accounts.RemoveAt(ind);
+                if (ind < CurrentAccountInd) CurrentAccountInd--;
                 if (CurrentAccountInd > Accounts.Count - 1) CurrentAccountInd = 0;
                 Save();
             }
@@ -84,7 +85,11 @@ namespace FidelityCardMobileLibrary
                 Accounts.Add(data);
 				CurrentAccountInd = Accounts.Count-1;
             }
-            else Accounts[ind] = data;
+            else
+            {
+                Accounts[ind] = data;
+                CurrentAccountInd = ind;
+            }
 
             Save();
         }
@@ -100,7 +105,7 @@ namespace FidelityCardMobileLibrary
         /// </summary>
         private string DataFilename(string name)
         {
-            return Path.Combine(Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)).FullName, name);
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), name);
         }
 
         private int LoadCommonaData()

@@ -14,7 +14,7 @@ namespace FidelityCardMobileLibrary
 		/// </summary>
 		public string BaseImagesFilename ()
 		{
-			return System.IO.Directory.CreateDirectory (Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData)).FullName;
+			return Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 		}
 
 		public virtual bool IsNetworkAvailable ()

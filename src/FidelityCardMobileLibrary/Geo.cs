@@ -11,7 +11,7 @@ namespace FidelityCardMobileLibrary
 		public static double Distance(double lat1, double lon1, double lat2, double lon2, char unit = 'K') {
 			double theta = lon1 - lon2;
 			double dist = Math.Sin(deg2rad(lat1)) * Math.Sin(deg2rad(lat2)) + Math.Cos(deg2rad(lat1)) * Math.Cos(deg2rad(lat2)) * Math.Cos(deg2rad(theta));
-			dist = Math.Acos(dist);
+			dist = Math.Acos(Math.Max(-1, Math.Min(1, dist)));
 			dist = rad2deg(dist);
 			dist = dist * 60 * 1.1515;
 			if (unit == 'K') {

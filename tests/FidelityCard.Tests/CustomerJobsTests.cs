@@ -82,7 +82,8 @@ namespace FidelityCard.Tests
 			Environment.SetEnvironmentVariable ("FC_API_URL", url + "/v1");
 			Environment.SetEnvironmentVariable ("FC_APP_URL", url);
 			Environment.SetEnvironmentVariable ("FC_COOVA_URL", url);
-			Environment.SetEnvironmentVariable ("XDG_DATA_HOME", Directory.CreateTempSubdirectory ().FullName);
+			// A data folder that does not exist yet: the library has it created.
+			Environment.SetEnvironmentVariable ("XDG_DATA_HOME", Path.Combine (Directory.CreateTempSubdirectory ().FullName, "new"));
 			Restart ();
 		}
 
@@ -240,6 +241,8 @@ namespace FidelityCard.Tests
 			data.CurrentGeoPosition = new GeoPosition (45.4642, 9.19);
 			jobs.UpdateStoresDistance ();
 			Assert.Equal ((0, 2.6, null), (Math.Round (stores [0].Distance.Value, 1), Math.Round (stores [1].Distance.Value, 1), stores [2].Distance));
+			// A millimetre away is no distance, not NaN.
+			Assert.Equal (0, Math.Round (Geo.Distance (45.4642, 9.19, 45.46420001, 9.19), 3));
 			Assert.Equal ("['Bar Centrale Duomo',45.4642,9.19],['Bar Centrale Stazione',45.4859,9.2038]", jobs.GetStoresWebParameters ());
 
 			// Names are escaped for the page's script and markup; a store without coordinates is left out.
@@ -289,13 +292,16 @@ namespace FidelityCard.Tests
 				(login.CustomersGroup.ShowWebPage, login.Customer.Flags, login.SuccessMsg, utils.Net) = ((int)mode, flags, "Ciao", net);
 				jobs.DoActionOnCardAppears ();
 				Assert.Equal (shown ? new [] { "msg Ciao", page } : new [] { "msg Ciao" }, ui.Seen);
-				Assert.Equal (8, login.Customer.Flags & 8);
+				Assert.Equal (shown ? 8 : flags, login.Customer.Flags & 8);
 			}
 
-			// Without a message the page opens a moment later; the flag stays saved.
+			// Without a message the page opens a moment later, once for two appearances; the flag stays saved.
 			utils.Net = true;
 			jobs.DoActionOnCardAppears ();
+			jobs.DoActionOnCardAppears ();
 			Assert.Equal (page, ui.Take ("page"));
+			Thread.Sleep (3000);
+			Assert.DoesNotContain (page, ui.Seen);
 			Restart ();
 			Assert.Equal (8, accounts.GetCurrentAccount ().LoginResult.Customer.Flags & (int)CustomerFlags.AlreadyShowedWebPage);
 		}
@@ -304,14 +310,21 @@ namespace FidelityCard.Tests
 		public void AccountsSavedByLoginComeBackAfterARestart ()
 		{
 			Login ("anna", "anna123", 1);
+			Login ("marco", "marco123", 1);
 			Login ("anna", "anna123", 2);
+			// An account logged in again becomes the current one.
+			Login ("marco", "marco123", 1);
 			Restart ();
 			var current = accounts.GetCurrentAccount ();
-			Assert.Equal (new [] { 1, 2 }, accounts.Accounts.Select (a => a.BussinessAdministratorID));
-			Assert.Equal (("anna123", 6, true), (current.Password, current.LoginResult.Customer.CustomerID, accounts.CanAutoLogin ()));
-			accounts.DeleteCustomerAccount (accounts.FindAccount (current));
+			Assert.Equal (new [] { 4, 5, 6 }, accounts.Accounts.Select (a => a.LoginResult.Customer.CustomerID));
+			Assert.Equal (("marco123", 5, true), (current.Password, current.LoginResult.Customer.CustomerID, accounts.CanAutoLogin ()));
+			Assert.DoesNotContain ("marco123", File.ReadAllText (Path.Combine (Environment.GetEnvironmentVariable ("XDG_DATA_HOME"), "account1.json")));
+
+			// Deleting an account stored before the current one keeps the current one.
+			accounts.DeleteCustomerAccount (0);
 			Restart ();
-			Assert.Equal (4, Assert.Single (accounts.Accounts).LoginResult.Customer.CustomerID);
+			Assert.Equal (new [] { 5, 6 }, accounts.Accounts.Select (a => a.LoginResult.Customer.CustomerID));
+			Assert.Equal (5, accounts.GetCurrentAccount ().LoginResult.Customer.CustomerID);
 		}
 
 		[Fact]
@@ -321,8 +334,8 @@ namespace FidelityCard.Tests
 			var card = new ManualResetEventSlim ();
 			utils.DoDownloadCard ((s, e) => card.Set (), 2);
 			utils.DoDownloadImageID (5, false);
-			utils.DoDownloadImageID (6, true);
-			Assert.True (card.Wait (20000) && File.Exists (utils.CardImageFilename (2)) && File.Exists (utils.ImageIDFilename (5)) && File.Exists (utils.ImageIDFilename (6)));
+			utils.DoDownloadImageID (3, true);
+			Assert.True (card.Wait (20000) && File.Exists (utils.CardImageFilename (2)) && File.Exists (utils.ImageIDFilename (5)) && File.Exists (utils.ImageIDFilename (3)));
 
 			// On the hotspot the customer logs in with the device's MAC address.
 			string mac = utils.GetMacFromCoova ();

@@ -75,6 +75,7 @@ namespace FidelityCard.Tests
 			Assert.Equal ((HttpStatusCode.BadRequest, "Credenziali errate"), (login.HttpStatusCode, login.ErrorMsg));
 			Assert.False (api.Logged ());
 			Assert.Equal (HttpStatusCode.BadRequest, api.CustomerLoginRequest ("c", "x", 0).HttpStatusCode);
+			Assert.Equal (HttpStatusCode.BadRequest, api.FaceBookLoginRequest (new FaceBookData ("m@example.com", "M", "R", "", "", false)).HttpStatusCode);
 
 			api = Api (root + "/ok");
 			Assert.Equal ("", api.LoginRequest ("op", "pw").ErrorMsg);
@@ -152,32 +153,6 @@ namespace FidelityCard.Tests
 		}
 
 		[Fact]
-		public void AccountsAreSavedAndLoadedAgain ()
-		{
-			Environment.SetEnvironmentVariable ("XDG_DATA_HOME", Directory.CreateTempSubdirectory ().FullName);
-			var manager = new AccountManager ();
-			manager.AutoLogin = true;
-			manager.AddNewAccont (new CustomerAccount ("mario", "pw1", 1), new CustomerLoginResult { Token = "t1" });
-			manager.AddNewAccont (new CustomerAccount ("anna", "pw2", 2), new CustomerLoginResult { Token = "t2" });
-			manager.AddNewAccont (new CustomerAccount ("mario", "pw3", 1), new CustomerLoginResult { Token = "t3" });
-			Assert.Equal (2, manager.Accounts.Count);
-
-			var loaded = new AccountManager ();
-			loaded.Load ();
-			Assert.Equal (2, loaded.Accounts.Count);
-			Assert.True (loaded.CanAutoLogin ());
-			Assert.Equal (("anna", "pw2", "t2"), (loaded.GetCurrentAccount ().Username, loaded.GetCurrentAccount ().Password, loaded.GetCurrentAccount ().LoginResult.Token));
-			Assert.Equal ("pw3", loaded.Accounts [loaded.FindAccount (new CustomerAccountData (new CustomerAccount ("mario", "", 1), null))].Password);
-			Assert.DoesNotContain ("pw2", File.ReadAllText (Path.Combine (Environment.GetEnvironmentVariable ("XDG_DATA_HOME"), "account1.json")));
-
-			loaded.DeleteCustomerAccount (1);
-			var again = new AccountManager ();
-			again.Load ();
-			Assert.Equal ("mario", Assert.Single (again.Accounts).Username);
-			Assert.Equal (0, again.CurrentAccountInd);
-		}
-
-		[Fact]
 		public void EncDecRoundTrips ()
 		{
 			string cipher = EncDec.Encrypt ("mario.rossi", "chiave");
@@ -196,6 +171,12 @@ namespace FidelityCard.Tests
 			EncDec.Decrypt (Path.Combine (dir, "enc"), Path.Combine (dir, "out"), "chiave");
 			Assert.NotEqual (data, File.ReadAllBytes (Path.Combine (dir, "enc")));
 			Assert.Equal (data, File.ReadAllBytes (Path.Combine (dir, "out")));
+
+			// A shorter file written over the same output files leaves nothing of the longer one.
+			File.WriteAllBytes (Path.Combine (dir, "in"), bytes);
+			EncDec.Encrypt (Path.Combine (dir, "in"), Path.Combine (dir, "enc"), "chiave");
+			EncDec.Decrypt (Path.Combine (dir, "enc"), Path.Combine (dir, "out"), "chiave");
+			Assert.Equal (bytes, File.ReadAllBytes (Path.Combine (dir, "out")));
 		}
 	}
 }

@@ -409,7 +409,6 @@ namespace FidelityCardMobileLibrary.API
         public LoginResult FaceBookLoginRequest(FaceBookData fbData)
         {
             LoginResult logRes = new LoginResult ();
-            // No 401 remapping here, unlike the username and password logins.
             CurrentToken = "";
 
             try
@@ -432,6 +431,11 @@ namespace FidelityCardMobileLibrary.API
             catch (WebException ex)
             {
                 HandleWebException(ex, logRes);
+                // A refused login is remapped to 400, as in the username and password logins.
+                if (logRes.HttpStatusCode == HttpStatusCode.Unauthorized)
+                {
+                    logRes.HttpStatusCode = HttpStatusCode.BadRequest;
+                }
             }
 
             return logRes;

@@ -200,7 +200,9 @@ namespace FidelityCardMobileLibrary.Jobs
                 if (showwebpagenow)
                 {
                     // Without a message, the page opens after a 2.5 s delay on a timer thread. The
-                    // timer is stopped in OnTimeEvent, so it fires once.
+                    // timer is stopped in OnTimeEvent, so it fires once; one still waiting from an
+                    // earlier appearance is stopped here, as OnTimeEvent stops only the last one.
+                    timerShowPageUrl?.Stop();
                     timerShowPageUrl = new System.Timers.Timer();
                     timerShowPageUrl.Elapsed += new ElapsedEventHandler(OnTimeEvent);
                     timerShowPageUrl.Interval = 2500;
@@ -208,10 +210,13 @@ namespace FidelityCardMobileLibrary.Jobs
                     timerShowPageUrl.Start();
                 }
             }
-            // The flag is set and saved even when the page was not shown, for example when
-            // offline. After this, an OnlyOnce group will not show the page.
-            globalData.CustomerLoginResult.Customer.Flags |= (int)CustomerFlags.AlreadyShowedWebPage;
-            accountManager.Save();
+            // The flag is set and saved only when the page is shown. After this, an OnFirstLogin
+            // group will not show the page.
+            if (showwebpagenow)
+            {
+                globalData.CustomerLoginResult.Customer.Flags |= (int)CustomerFlags.AlreadyShowedWebPage;
+                accountManager.Save();
+            }
         }
 
 
