@@ -67,6 +67,11 @@ namespace FidelityCardApi
             return c;
         }
 
+        /// <summary>
+        /// The entries of a catalogue list (groups, products, rewards, ...) that belong to the caller's business.
+        /// </summary>
+        public List<T> Mine<T>(List<T> list) { return list.Where(x => D.BAIDs[x] == S.BAID).ToList(); }
+
         public T Done<T>(T res, Customer c, int code, string desc, string msg, decimal pts = 0, decimal credit = 0, decimal disc = 0, decimal purchase = 0, decimal received = 0)
             where T : CommonAPIOperationResult
         {
@@ -161,7 +166,7 @@ namespace FidelityCardApi
             Action<string, string, Func<Req, object>, int> on = (verb, path, f, access) => On(app, d, verb, path, f, access);
             // A balance operation on /customers/{id}/NAME by an operator: handler(request, customer, its group).
             Action<string, Func<Req, Customer, CustomersGroup, object>> op = (name, f) =>
-                on("POST", "customers/{id:int}/" + name, r => { Customer c = r.Cust(r.Id); return f(r, c, d.Group(c.CustomersGroupID)); }, 2);
+                on("POST", "customers/{id:int}/" + name, r => { Customer c = r.Cust(r.Id); return f(r, c, d.Group(c.CustomersGroupID, r.S.BAID)); }, 2);
 
             // ---- Login ----
             on("POST", "account/authenticate", r =>
@@ -199,7 +204,7 @@ namespace FidelityCardApi
                     };
                 Account acc = found[0];
                 Customer c = d.Customers.First(x => x.CustomerID == acc.CustomerID);
-                CustomersGroup g = d.Group(c.CustomersGroupID);
+                CustomersGroup g = d.Group(c.CustomersGroupID, acc.BAID);
                 Business ba = d.BA(acc.BAID);
                 string msg = "";
                 if ((c.Flags & (int)CustomerFlags.UsedMobileApp) == 0)
@@ -291,7 +296,7 @@ namespace FidelityCardApi
                     throw new Fail(400, "Codice della card, nome e cognome sono obbligatori!");
                 if (d.Customers.Any(x => x.CustomerID != id && x.BussinesAdministratorID == c.BussinesAdministratorID && x.CardCode.Equals(c.CardCode.Trim(), StringComparison.OrdinalIgnoreCase)))
                     throw new Fail(400, "Il codice della card " + c.CardCode + " è già in uso!");
-                d.Group(c.CustomersGroupID);
+                d.Group(c.CustomersGroupID, c.BussinesAdministratorID);
             };
 
             on("POST", "customers", r =>
@@ -329,7 +334,7 @@ namespace FidelityCardApi
                 Customer n = r.Cust(r.Id), p = r.Cust(r.Int("PresentedByCustomerID"));
                 if (n == p)
                     throw new Fail(400, "Un cliente non può presentare se stesso.");
-                CustomersGroup g = d.Group(p.CustomersGroupID);
+                CustomersGroup g = d.Group(p.CustomersGroupID, r.S.BAID);
                 n.PresentedByCustomerID = p.CustomerID;
                 n.PresentedByCustomer = Data.Name(p);
                 p.Points += g.OnFriendPresentationGivesPoints;
@@ -339,7 +344,7 @@ namespace FidelityCardApi
                     gifts.Add(g.OnFriendPresentationGivesPoints + " punti");
                 if (g.OnFriendPresentationGivesCredit > 0)
                     gifts.Add(Data.Eur(g.OnFriendPresentationGivesCredit) + " di credito");
-                Subscription s = d.Subscriptions.FirstOrDefault(x => x.SubscriptionID == g.OnFriendPresentationGivesSubscriptionID);
+                Subscription s = r.Mine(d.Subscriptions).FirstOrDefault(x => x.SubscriptionID == g.OnFriendPresentationGivesSubscriptionID);
                 if (s != null)
                 {
                     d.AddSubscription(p, s);
@@ -465,19 +470,19 @@ namespace FidelityCardApi
             on("GET", "customers/{id:int}/Rewards", r =>
             {
                 Customer c = r.Cust(r.Id);
-                return d.Rewards.Where(w => Data.MinPoints(w) <= c.Points).ToList();
+                return r.Mine(d.Rewards).Where(w => Data.MinPoints(w) <= c.Points).Select(Data.Send).ToList();
             }, 1);
 
             on("POST", "customers/{id:int}/Retire_BookReward", r =>
             {
                 Customer c = r.Cust(r.Id);
                 Retire_BookRewardModel m = r.As<Retire_BookRewardModel>();
-                Reward w = d.Rewards.FirstOrDefault(x => x.RewardID == m.RewardID) ?? throw new Fail(404, "Premio non trovato.");
+                Reward w = r.Mine(d.Rewards).FirstOrDefault(x => x.RewardID == m.RewardID) ?? throw new Fail(404, "Premio non trovato.");
                 bool contrib = w.ClaimingMode == 2 || (w.ClaimingMode == 3 && !m.OnlyPoints);
                 decimal p = contrib ? w.PointsWithContribuition : w.PointsWithoutContribuition, money = contrib ? w.Contribuition : 0;
                 if (p > c.Points)
                     throw new Fail(400, NoBalance + "il premio richiede " + Data.Pts(p) + " punti, il cliente ne ha " + Data.Pts(c.Points) + ".");
-                if (m.Retire && !w.Available)
+                if (m.Retire && !Data.Available(w))
                     throw new Fail(400, "Il premio \"" + w.Name + "\" non è disponibile in magazzino: puoi prenotarlo.");
                 if (m.Retire && w.Product.ProductType == (int)ProductsType.Product)
                     w.Product.AvailableProducts--;
@@ -494,7 +499,7 @@ namespace FidelityCardApi
             {
                 Customer c = r.Cust(r.Id);
                 int sid = r.Int("subscriptionID");
-                Subscription s = d.Subscriptions.FirstOrDefault(x => x.SubscriptionID == sid) ?? throw new Fail(404, "Abbonamento non trovato.");
+                Subscription s = r.Mine(d.Subscriptions).FirstOrDefault(x => x.SubscriptionID == sid) ?? throw new Fail(404, "Abbonamento non trovato.");
                 return r.Done(new CustomerSubscriptionOperationResult { CustomerSubscription = d.AddSubscription(c, s) }, c, 15, "Acquisto abbonamento " + s.Name,
                     "Abbonamento \"" + s.Name + "\" aggiunto: " + s.Quantity + " prodotti.", purchase: s.Price, received: s.Price);
             }, 2);
@@ -553,7 +558,7 @@ namespace FidelityCardApi
             {
                 Customer c = r.Cust(r.Id);
                 int rid = r.Int("RepeatPurchasID");
-                RepeatPurchas rp = d.RepeatPurchases.FirstOrDefault(x => x.RepeatPurchasID == rid) ?? throw new Fail(404, "Acquisto ripetuto non trovato.");
+                RepeatPurchas rp = r.Mine(d.RepeatPurchases).FirstOrDefault(x => x.RepeatPurchasID == rid) ?? throw new Fail(404, "Acquisto ripetuto non trovato.");
                 CustomerRepeatPurchas crp = new CustomerRepeatPurchas
                 {
                     CustomerRepeatPurchasID = d.CustomerRepeatPurchases.Select(x => x.CustomerRepeatPurchasID).DefaultIfEmpty().Max() + 1,
@@ -614,17 +619,28 @@ namespace FidelityCardApi
             }, 2);
 
             // ---- Lists of the business ----
-            on("GET", "customersGroups/{id:int}", r => d.Group(r.Id), 1);
-            on("GET", "CustomersGroups", r => d.Groups, 1);
-            on("GET", "Products", r => d.Products, 1);
-            on("GET", "Rewards", r => d.Rewards, 1);
-            on("GET", "Subscriptions", r => d.Subscriptions, 1);
-            on("GET", "RepeatPurchases", r => d.RepeatPurchases, 1);
+            on("GET", "customersGroups/{id:int}", r => d.Group(r.Id, r.S.BAID), 1);
+            on("GET", "CustomersGroups", r => r.Mine(d.Groups), 1);
+            on("GET", "Products", r => r.Mine(d.Products), 1);
+            on("GET", "Rewards", r => r.Mine(d.Rewards).Select(Data.Send).ToList(), 1);
+            on("GET", "Subscriptions", r => r.Mine(d.Subscriptions), 1);
+            on("GET", "RepeatPurchases", r => r.Mine(d.RepeatPurchases), 1);
 
             // ---- Images and hotspot ----
+            // The same blank picture for every business (card) and every product's image id; 404 for other ids.
             byte[] png = Png(240, 150);
-            foreach (string p in new[] { "/Home/GetCardImage/{id}", "/Home/GetImage/{id}", "/Home/GetImageThumbNail/{id}" })
-                app.MapGet(p, (HttpContext hc) => { hc.Response.ContentType = "image/png"; return hc.Response.Body.WriteAsync(png, 0, png.Length); });
+            Func<int, bool> img = id => id > 0 && d.Products.Any(x => x.ImageID == id);
+            foreach (KeyValuePair<string, Func<int, bool>> p in new Dictionary<string, Func<int, bool>> { { "GetCardImage", id => d.Businesses.Any(b => b.ID == id) }, { "GetImage", img }, { "GetImageThumbNail", img } })
+                app.MapGet("/Home/" + p.Key + "/{id:int}", (HttpContext hc) =>
+                {
+                    if (!p.Value(Convert.ToInt32(hc.Request.RouteValues["id"])))
+                    {
+                        hc.Response.StatusCode = 404;
+                        return hc.Response.WriteAsync("Immagine non trovata.");
+                    }
+                    hc.Response.ContentType = "image/png";
+                    return hc.Response.Body.WriteAsync(png, 0, png.Length);
+                });
             app.MapGet("/json/status", (HttpContext hc) =>
             {
                 hc.Response.ContentType = "application/json";

@@ -1,5 +1,6 @@
 // Stand-in for the Fidelity Card servers: the state they keep in memory, seeded from data.json.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -71,6 +72,8 @@ namespace FidelityCardApi
         public List<CustomerRepeatPurchas> CustomerRepeatPurchases;
         public List<JObject> Moviments;
 
+        // The business of each entry of the catalogue (groups, products, rewards, subscriptions, repeat purchases): its "BAID" in data.json.
+        [JsonIgnore] public Dictionary<object, int> BAIDs = new Dictionary<object, int>();
         [JsonIgnore] public Dictionary<string, Session> Sessions = new Dictionary<string, Session>();
         [JsonIgnore] public List<KeyValuePair<int, CustomerMoviment>> Moves = new List<KeyValuePair<int, CustomerMoviment>>();
         int lastOperation;
@@ -81,7 +84,12 @@ namespace FidelityCardApi
         /// </summary>
         public static Data Load(string path)
         {
-            Data d = JsonConvert.DeserializeObject<Data>(File.ReadAllText(path));
+            string text = File.ReadAllText(path);
+            Data d = JsonConvert.DeserializeObject<Data>(text);
+            JObject raw = JObject.Parse(text);
+            foreach (KeyValuePair<string, IList> l in new Dictionary<string, IList> { { "Groups", d.Groups }, { "Products", d.Products }, { "Rewards", d.Rewards }, { "Subscriptions", d.Subscriptions }, { "RepeatPurchases", d.RepeatPurchases } })
+                for (int i = 0; i < l.Value.Count; i++)
+                    d.BAIDs[l.Value[i]] = (int)raw[l.Key][i]["BAID"];
             Func<Product, Product> prod = p => d.Products.First(x => x.ProductID == p.ProductID);
             d.Rewards.ForEach(r => r.Product = prod(r.Product));
             d.Subscriptions.ForEach(s => s.Product = prod(s.Product));
@@ -104,9 +112,9 @@ namespace FidelityCardApi
 
         public Business BA(int id) { return Businesses.First(b => b.ID == id); }
 
-        public CustomersGroup Group(int id)
+        public CustomersGroup Group(int id, int baid)
         {
-            return Groups.FirstOrDefault(g => g.CustomersGroupID == id) ?? throw new Fail(400, "Il gruppo non è valido!");
+            return Groups.FirstOrDefault(g => g.CustomersGroupID == id && BAIDs[g] == baid) ?? throw new Fail(400, "Il gruppo non è valido!");
         }
 
         public string NewToken(Session s)
@@ -154,6 +162,24 @@ namespace FidelityCardApi
                 case 3: return Math.Min(r.PointsWithContribuition, r.PointsWithoutContribuition);
                 default: return r.PointsWithoutContribuition;
             }
+        }
+
+        /// <summary>
+        /// Whether a reward can be retired now: a service always, a product while it is in stock.
+        /// </summary>
+        public static bool Available(Reward r)
+        {
+            return r.Product.ProductType == (int)ProductsType.Service || r.Product.AvailableProducts > 0;
+        }
+
+        /// <summary>
+        /// A reward as it is sent, with its availability computed here.
+        /// </summary>
+        public static JObject Send(Reward r)
+        {
+            JObject j = JObject.FromObject(r);
+            j["Available"] = Available(r);
+            return j;
         }
 
         /// <summary>
