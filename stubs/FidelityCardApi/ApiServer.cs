@@ -631,9 +631,9 @@ namespace FidelityCardApi
             byte[] png = Png(240, 150);
             Func<int, bool> img = id => id > 0 && d.Products.Any(x => x.ImageID == id);
             foreach (KeyValuePair<string, Func<int, bool>> p in new Dictionary<string, Func<int, bool>> { { "GetCardImage", id => d.Businesses.Any(b => b.ID == id) }, { "GetImage", img }, { "GetImageThumbNail", img } })
-                app.MapGet("/Home/" + p.Key + "/{id:int}", (HttpContext hc) =>
+                app.MapGet("/Home/" + p.Key + "/{id:int}", (int id, HttpContext hc) =>
                 {
-                    if (!p.Value(Convert.ToInt32(hc.Request.RouteValues["id"])))
+                    if (!p.Value(id))
                     {
                         hc.Response.StatusCode = 404;
                         return hc.Response.WriteAsync("Immagine non trovata.");
