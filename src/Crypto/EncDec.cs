@@ -209,9 +209,10 @@ namespace Crypto {
         {
 
             // First we are going to open the file streams 
-            FileStream fsIn = new FileStream(fileIn,
+            // (both are closed even when a wrong password makes cs.Close() throw)
+            using FileStream fsIn = new FileStream(fileIn,
                         FileMode.Open, FileAccess.Read);
-            FileStream fsOut = new FileStream(fileOut,
+            using FileStream fsOut = new FileStream(fileOut,
                         FileMode.Create, FileAccess.Write);
 
             // Then we are going to derive a Key and an IV from  

@@ -177,6 +177,11 @@ namespace FidelityCard.Tests
 			EncDec.Encrypt (Path.Combine (dir, "in"), Path.Combine (dir, "enc"), "chiave");
 			EncDec.Decrypt (Path.Combine (dir, "enc"), Path.Combine (dir, "out"), "chiave");
 			Assert.Equal (bytes, File.ReadAllBytes (Path.Combine (dir, "out")));
+
+			// A wrong password fails and leaves both files free.
+			Assert.ThrowsAny<Exception> (() => EncDec.Decrypt (Path.Combine (dir, "enc"), Path.Combine (dir, "out"), "altra"));
+			foreach (string f in new [] { "enc", "out" })
+				new FileStream (Path.Combine (dir, f), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose ();
 		}
 	}
 }
