@@ -131,11 +131,12 @@ namespace FidelityCard.Tests
 			Assert.Equal (("msg NoInternetConnection", 0), (ui.Take ("msg"), runner.Shown));
 			utils.Net = true;
 
-			// One login at two businesses: the caller is asked for the business, unless it handles failures.
+			// One login at two businesses: the caller is asked for the business, also when it handles failures.
 			jobs.DoCustomerLogin (both, false, false, r => ui.Add ("ambiguous " + r.CustomersFound));
 			Assert.Equal ("ambiguous 2", ui.Take ("ambiguous"));
 			ui.Take ("done");
 			jobs.DoCustomerLogin (both, false, false, r => ui.Add ("ambiguous"), r => ui.Add ("fail"));
+			Assert.Equal ("ambiguous", ui.Take ("ambiguous"));
 			ui.Take ("done");
 			Assert.Empty (ui.Seen);
 

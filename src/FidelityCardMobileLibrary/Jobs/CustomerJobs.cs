@@ -27,8 +27,8 @@ namespace FidelityCardMobileLibrary.Jobs
         }
         
         /// <summary>
-        /// When more than one customer matches the credentials, BussAdminIDNeeded is called only if
-        /// no failure handler was given. With a handler present, that case ends with nothing shown.
+        /// When more than one customer matches the credentials, BussAdminIDNeeded is called, with or
+        /// without a failure handler, so the caller can ask for the business.
         /// </summary>
         public void DoCustomerLogin(CustomerAccount account, bool autoLogin, bool noCardDownload, Action<CustomerLoginResult> BussAdminIDNeeded, Action<CustomerLoginResult> onLoginUserPasswordFails = null)
         {
@@ -46,10 +46,7 @@ namespace FidelityCardMobileLibrary.Jobs
                 {
                     if (result.CustomersFound > 1)
                     {
-                        if (onLoginUserPasswordFails == null)
-                        {
-                            BussAdminIDNeeded(result);
-                        }
+                        BussAdminIDNeeded(result);
                     }
                     else
                     {
