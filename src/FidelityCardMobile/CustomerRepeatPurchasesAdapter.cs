@@ -49,9 +49,9 @@ namespace FidelityCardMobile {
 			ImageButton btnModifyBalance = subscriptionView.FindViewById<ImageButton>(Resource.Id.modifyBalanceBtn);
 			ImageButton btnRemove = subscriptionView.FindViewById<ImageButton>(Resource.Id.removeBtn);
 
-			// The gift button appears only when the count equals the threshold exactly; a count
-			// above the threshold shows the add and edit actions instead.
-			if (repeatPurchaseCustomer.ProductsConsumed == repeatPurchaseCustomer.RepeatPurchas.Threshold)  {
+			// The gift button replaces the add and edit actions once the count reaches the
+			// threshold, also when several purchases added at once take it past.
+			if (repeatPurchaseCustomer.ProductsConsumed >= repeatPurchaseCustomer.RepeatPurchas.Threshold)  {
 				btnPremioDisponibile.Visibility = ViewStates.Visible;
 				btnModifyBalance.Visibility = ViewStates.Invisible;
 				btnEditBalance.Visibility = ViewStates.Invisible;

@@ -76,7 +76,11 @@ namespace FidelityCard.Tests
 			s.Run ("button OK");
 			// The gift's points reach a second reward.
 			Assert.Contains ("Saldo Punti: 50", Do (s, "Premi (2)", "tab 0"));
-			screen = Do (s, "Acquisto ripetuto eliminato.", "tab 3", "tap listViewSubscriptions 0 removeBtn");
+			// Purchases added at once past the threshold still offer the gift.
+			s.Run ("tab 3");
+			Assert.Single (Regex.Matches (Number (s, "listViewSubscriptions 0 modifyBalanceBtn", "6", "Acquistati: 6 su 5."), "\"Ritiro premio\""));
+			s.Run ("button OK");
+			screen = Do (s, "Acquisto ripetuto eliminato.", "tap listViewSubscriptions 0 removeBtn");
 			Assert.Contains ("Acquisti ripetuti attivi: 0", screen);
 		}
 
