@@ -725,27 +725,30 @@ namespace FidelityCardMobile
 
                 if (filter.UseFilters())
                 {
-                    FCApp.Jobs.SearchCustomers(filter, true, result =>
+                    // The result comes on a pool thread: the list changes on the UI thread, and
+                    // not at all once the dialog is closed.
+                    FCApp.Jobs.SearchCustomers(filter, true, result => Activity?.RunOnUiThread(() =>
                     {
                         if (result.ErrorMsg == "")
                         {
                             adapter.Items = result.ToList<Customer>();
-                            Activity.RunOnUiThread(() =>
-                            {
-                                adapter.NotifyDataSetChanged();
-                            });
+                            adapter.NotifyDataSetChanged();
                         }
                         else
                         {
                             adapter.Items.Clear();
+                            FCApp.UI.ShowMessage(result.ErrorMsg, null);
                         }
                         UpdateResults();
-                    });
+                    }));
                 }
                 else
                 {
-                    adapter.Items.Clear();
-                    UpdateResults();
+                    Activity?.RunOnUiThread(() =>
+                    {
+                        adapter.Items.Clear();
+                        UpdateResults();
+                    });
                 }
 
             };
@@ -769,6 +772,8 @@ namespace FidelityCardMobile
 
         public override void OnDismiss(IDialogInterface dialog)
         {
+            // A search still waiting for the typing to pause is not started once closed.
+            keyTimer.Stop();
             base.OnDismiss(dialog);
             Activity.HideSoftKeyboard();
         }

@@ -61,6 +61,11 @@ namespace FidelityCard.Tests
 			app.WaitFor ("#state \"Anna Verdi\"");
 			s = Step ("tap lvCustomers 0", "== CustomerFragmentActivity: Anna Verdi ==");
 			Assert.DoesNotContain ("#lvCustomers", s);
+			// Closed before the typing pauses: no search comes back to the closed dialog.
+			Search ("Bianchi", "#tvFound \"Nessun cliente trovato\"");
+			app.Run ("type etCustomerName Verdi");
+			app.Run ("back");
+			Assert.DoesNotContain ("! crash", Step ("wait 2000", "== CustomerFragmentActivity: Anna Verdi =="));
 			app.Run ("menu action_search");
 			Step ("tap btn_Scan", "== Scanner");
 			Step ("scan CARD0005", "== CustomerFragmentActivity: Marco Neri ==");
