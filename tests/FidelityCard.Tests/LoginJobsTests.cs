@@ -169,7 +169,7 @@ namespace FidelityCard.Tests
 		}
 
 		[Fact]
-		public void ExpiredSessionAsksToLogInAgainAndClosesTheScreen ()
+		public void ExpiredSessionAsksToLogInAgain ()
 		{
 			using var s = new AppSession ();
 			s.Login ("mario", "mario123");
@@ -178,15 +178,14 @@ namespace FidelityCard.Tests
 			s.Run ("type searchSrc_text Bianchi");
 			s.Run ("enter searchSrc_text");
 			s.WaitFor ("La sessione è scaduta. E' necessario effettuare nuovamente il login.");
-			Assert.StartsWith ("== Home", s.Run ("button OK"));
+			Assert.StartsWith ("== LoginActivity", s.Run ("button OK"));
 
-			s.Run ("launch");
 			s.Login ("mario", "mario123");
 			s.RestartApi ();
 			s.Run ("type etPointsPurchasesAmount 10");
 			s.Run ("tap btLoadPointsInfo");
 			s.WaitFor ("La sessione è scaduta");
-			Assert.StartsWith ("== Home", s.Run ("button OK"));
+			Assert.StartsWith ("== LoginActivity", s.Run ("button OK"));
 		}
 	}
 }

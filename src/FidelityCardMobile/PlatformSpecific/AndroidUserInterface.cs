@@ -35,15 +35,15 @@ namespace FidelityCardMobile.PlatformSpecific
 
 		public void CallReLogin()
 		{
-			// Can be called off the UI thread, so the dialog is posted to it; OK finishes the
-			// current activity instead of opening another.
+			// Can be called off the UI thread, so the dialog is posted to it; OK closes the
+			// current activity and opens the login screen.
 			context.RunOnUiThread(() =>
 			{
 				new AlertDialog.Builder(context)
 					.SetMessage("La sessione è scaduta. E' necessario effettuare nuovamente il login.")
 					.SetPositiveButton("OK", (c, e) =>
 					{
-						context.Finish();
+						GoBackToLoginScreen();
 					})
 					.Show();
 			});
@@ -55,8 +55,7 @@ namespace FidelityCardMobile.PlatformSpecific
 		}
 		public override void ShowMessage(string msg, Action onClose = null)
 		{
-			// Null or empty text shows no dialog at all, so onClose is never invoked here, even
-			// for non-empty text.
+			// Null or empty text shows no dialog at all; otherwise OK runs onClose.
 			if (msg != null && msg != "")
 			{
 				context.RunOnUiThread(() =>
@@ -65,6 +64,7 @@ namespace FidelityCardMobile.PlatformSpecific
 					.SetMessage(Html.FromHtml(msg))
 					.SetPositiveButton("OK", (c, e) =>
 					{
+						onClose?.Invoke();
 					})
 					.Show();
 				});
