@@ -146,8 +146,13 @@ namespace FidelityCardMobile
 
         public void CustomerFound()
         {
-            editSearch.Text = "";
-            miSearch.CollapseActionView();
+            // Called from OnCreate when a customer is already set, before the options menu
+            // and its search field exist.
+            if (miSearch != null)
+            {
+                editSearch.Text = "";
+                miSearch.CollapseActionView();
+            }
             UpdateStutus();
             UpdateTabs();
         }

@@ -46,7 +46,7 @@ namespace FidelityCardMobile {
 				// Empty text keeps the dialog open without calling back.
 				if (etValue.Text == "")
 					return;
-				// When parsing fails the out value is 0 and the callback still runs with 0.
+				// Text that is not a whole number keeps the dialog open too.
 				if (int.TryParse(etValue.Text, out int elemToSubtract)) {
 					if (maxValue != 0) {
 						// Bounds are inclusive, e.g. min 1 and max 5 accept 1 to 5.
@@ -55,6 +55,8 @@ namespace FidelityCardMobile {
 							return;
 						}
 					}
+				} else {
+					return;
 				}
 				
 				this.Activity.HideSoftKeyboard();
